@@ -1,0 +1,36 @@
+using System;
+using System.Windows;
+using System.Windows.Input;
+
+namespace pelretix.Apps.TrashKeeperTray
+{
+  public partial class PreferenceView
+  {
+    public PreferenceView()
+    {
+      this.InitializeComponent();
+    }
+    
+    private void buttonOk_Click(object sender, RoutedEventArgs e)
+    {
+      this.DialogResult = true; // ダイアログの戻り値を「True」に設定して閉じる
+      this.Close();
+    }
+    /// <summary>
+    /// Rejects a keystroke when the current text with it appended is not an integer from 0 to 999.
+    /// Here isValid being true means "reject". E.g. "12" plus "3" is checked as 123.
+    /// </summary>
+    private void RetentionPeriod_PreviewTextInput(object sender, TextCompositionEventArgs e)
+    {
+      int y;
+      bool isValid = (!Int32.TryParse(_textboxRetentionPeriod.Text + e.Text, out y));
+
+      if ((y < 0) || (y > 999))
+      {
+        isValid = true;
+      }
+
+      e.Handled = isValid;
+    }
+  }
+}
