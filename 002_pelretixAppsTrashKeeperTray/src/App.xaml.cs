@@ -20,6 +20,8 @@ using pelretix.Utils.RecycleBin;
 
 namespace pelretix.Apps.TrashKeeperTray
 {
+  using Shell32 = pelretix.Libs.WinApi.Shell32;
+
   // アプリケーションのエントリーポイントを提供します。
   public partial class App
   {
@@ -201,9 +203,9 @@ namespace pelretix.Apps.TrashKeeperTray
     /// </summary>
     private void LoadConfig()
     {
-      _scheduleTimerInterval = Properties.Settings.Default.ScheduleTimerInterval;
-      _animationTimerInterval = Properties.Settings.Default.AnimationTimerInterval;
-      _startAtExec = Properties.Settings.Default.StartAtExec;
+      _scheduleTimerInterval = TrashKeeperTray.Properties.Settings.Default.ScheduleTimerInterval;
+      _animationTimerInterval = TrashKeeperTray.Properties.Settings.Default.AnimationTimerInterval;
+      _startAtExec = TrashKeeperTray.Properties.Settings.Default.StartAtExec;
       RegistryKey key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(_RunRegKeyPath);
       _startupPath = (string)key.GetValue(_RunRegValName);
     }
@@ -214,11 +216,11 @@ namespace pelretix.Apps.TrashKeeperTray
     /// </summary>
     private void SaveConfig()
     {
-      Properties.Settings.Default.ScheduleCondition = (_schedule != null ? _schedule.Condition : null);
-      Properties.Settings.Default.RetentionPeriod = _keeper.RetentionPeriod;
-      Properties.Settings.Default.Language = _ds.Locale;
-      Properties.Settings.Default.StartAtExec = _startAtExec;
-      Properties.Settings.Default.Save();
+      TrashKeeperTray.Properties.Settings.Default.ScheduleCondition = (_schedule != null ? _schedule.Condition : null);
+      TrashKeeperTray.Properties.Settings.Default.RetentionPeriod = _keeper.RetentionPeriod;
+      TrashKeeperTray.Properties.Settings.Default.Language = _ds.Locale;
+      TrashKeeperTray.Properties.Settings.Default.StartAtExec = _startAtExec;
+      TrashKeeperTray.Properties.Settings.Default.Save();
       // Opened writable because the value may be set or deleted.
       RegistryKey key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(_RunRegKeyPath, true);
       if (!string.IsNullOrEmpty(_startupPath))
@@ -295,14 +297,14 @@ namespace pelretix.Apps.TrashKeeperTray
       {
         _dsGroup.LoadDisplayStringFromFile(p);
       }
-      this.SetLanguage(Properties.Settings.Default.Language);
+      this.SetLanguage(TrashKeeperTray.Properties.Settings.Default.Language);
     }
     /// <summary>
     /// ゴミ箱管理の初期化
     /// </summary>
     private void InitializeTrashKeeper()
     {
-      _keeper = new TrashKeeper(Properties.Settings.Default.UseAdminService, "50054740-A9DF-4544-BBC7-6DF37E358F3A");
+      _keeper = new TrashKeeper(TrashKeeperTray.Properties.Settings.Default.UseAdminService, "50054740-A9DF-4544-BBC7-6DF37E358F3A");
       _keeper.StartedEvent += new EventHandler<TrashKeeperStartedEventArgs>(_keeper_StartedEvent);
       _keeper.FinishedEvent += new EventHandler<TrashKeeperFinishedEventArgs>(_keeper_FinishedEvent);
       _keeper.PreparedEvent += new EventHandler<TrashKeeperPreparedEventArgs>(_keeper_PreparedEvent);
@@ -310,7 +312,7 @@ namespace pelretix.Apps.TrashKeeperTray
       _keeper.DeletedEvent += new EventHandler<TrashKeeperDeletedEventArgs>(_keeper_DeletedEvent);
       _keeper.ValidateEvent += new EventHandler<TrashKeeperValidateEventArgs>(_keeper_ValidateEvent);
       _keeper.ErrorEvent += new EventHandler<TrashKeeperErrorEventArgs>(_keeper_ErrorEvent);
-      _keeper.RetentionPeriod = Properties.Settings.Default.RetentionPeriod;
+      _keeper.RetentionPeriod = TrashKeeperTray.Properties.Settings.Default.RetentionPeriod;
     }
     private void _keeper_ErrorEvent(object sender, TrashKeeperErrorEventArgs e)
     {
@@ -346,7 +348,7 @@ namespace pelretix.Apps.TrashKeeperTray
       Log.WriteEntry("ixvafen", message, EventLogEntryType.Information, 0);
       // Blocks whichever thread raised the event for DeletionWait milliseconds, pacing the
       // deletions.
-      System.Threading.Thread.Sleep(Properties.Settings.Default.DeletionWait);
+      System.Threading.Thread.Sleep(TrashKeeperTray.Properties.Settings.Default.DeletionWait);
     }
     private void _keeper_OverwriteProgressEvent(object sender, TrashKeeperOverwriteProgressEventArgs e)
     {

@@ -143,10 +143,13 @@ namespace pelretix.Apps.TrashKeeperTray
               }
               break;
             }
-            // E.g. day 5 when today is the 20th becomes the 5th of the following month.
-            while (next < now)
+            // E.g. day 5 when today is the 20th becomes the 5th of the following month. Months
+            // are counted from the first occurrence, because AddMonths turns the 31st into the
+            // last day of a shorter month; such a month is skipped.
+            DateTime first = next;
+            for (int months = 1; next < now || next.Day != _day; months++)
             {
-              next = next.AddMonths(1);
+              next = first.AddMonths(months);
             }
             break;
         }
