@@ -1,6 +1,5 @@
 // Stand-in for the Windows admin service (see Program.cs). It does the file work with the rights
 // of the user who started it, and takes any access key.
-using System;
 using System.Collections.Generic;
 using System.IO;
 using System.ServiceModel;
