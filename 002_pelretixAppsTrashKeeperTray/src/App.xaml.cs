@@ -208,6 +208,7 @@ namespace pelretix.Apps.TrashKeeperTray
       _startAtExec = TrashKeeperTray.Properties.Settings.Default.StartAtExec;
       RegistryKey key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(_RunRegKeyPath);
       _startupPath = (string)key.GetValue(_RunRegValName);
+      key.Close();
     }
     /// <summary>
     /// Writes the user settings and mirrors _startupPath into the Run key. A non-empty path
@@ -231,6 +232,7 @@ namespace pelretix.Apps.TrashKeeperTray
       {
         key.DeleteValue(_RunRegValName, false);
       }
+      key.Close();
     }
 
     /// <summary>
@@ -479,7 +481,7 @@ namespace pelretix.Apps.TrashKeeperTray
       ToolStripMenuItem tsmiPref = new ToolStripMenuItem();
       tsmiPref.Click += new EventHandler(MenuItemPref_Click);
       Font f = tsmiPref.Font;
-      tsmiPref.Font = new Font(f, f.Style | System.Drawing.FontStyle.Bold); f.Dispose();
+      tsmiPref.Font = new Font(f, f.Style | System.Drawing.FontStyle.Bold);
       ToolStripMenuItem tsmiStart = new ToolStripMenuItem();
       tsmiStart.Click += new EventHandler(MenuItemStart_Click);
       ToolStripMenuItem tsmiExit = new ToolStripMenuItem();

@@ -17,13 +17,14 @@ namespace pelretix.Apps.TrashKeeperTray
       this.Close();
     }
     /// <summary>
-    /// Rejects a keystroke when the current text with it appended is not an integer from 0 to 999.
-    /// Here isValid being true means "reject". E.g. "12" plus "3" is checked as 123.
+    /// Rejects a keystroke when the text it would give, typed over the selection at the caret, is
+    /// not an integer from 0 to 999. Here isValid being true means "reject". E.g. "12" plus "3" at
+    /// the end is checked as 123.
     /// </summary>
     private void RetentionPeriod_PreviewTextInput(object sender, TextCompositionEventArgs e)
     {
       int y;
-      bool isValid = (!Int32.TryParse(_textboxRetentionPeriod.Text + e.Text, out y));
+      bool isValid = (!Int32.TryParse(_textboxRetentionPeriod.Text.Remove(_textboxRetentionPeriod.SelectionStart, _textboxRetentionPeriod.SelectionLength).Insert(_textboxRetentionPeriod.SelectionStart, e.Text), out y));
 
       if ((y < 0) || (y > 999))
       {

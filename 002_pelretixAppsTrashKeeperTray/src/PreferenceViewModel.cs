@@ -304,15 +304,14 @@ namespace pelretix.Apps.TrashKeeperTray
             get 
             {
                 var locales = _dsGroup.DisplayStringList.Select(item => item.Locale).ToArray();
-                // Throws if LocaleSelectedIndex is -1 or out of range, for example after setting
-                // an unknown locale.
+                // Throws if LocaleSelectedIndex is out of range.
                 return locales[_localeSelectedIndex];
             }
             set
             {
                 var list = _dsGroup.DisplayStringList.Select(item => item.Locale).ToList();
-                // An unknown locale leaves the index at -1.
-                LocaleSelectedIndex = list.IndexOf(value);
+                // An unknown locale selects the first table, the one GetDisplayString falls back to.
+                LocaleSelectedIndex = Math.Max(0, list.IndexOf(value));
                 // Swaps the string table, but no change is raised for the ds* properties, so bound
                 // labels keep their old text until rebound.
                 _ds = _dsGroup.GetDisplayString(value);
