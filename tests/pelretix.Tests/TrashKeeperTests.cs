@@ -50,11 +50,11 @@ namespace pelretix.Tests
             Assert.False(aborted);
         }
 
-        // Calls Abort on another thread; the handle is set when Abort has returned.
-        private static ManualResetEvent AbortOnAnotherThread(TrashKeeper keeper, ManualResetEvent calling)
+        // Calls the action on another thread; the handle is set when it has returned.
+        private static ManualResetEvent OnAnotherThread(Action action, ManualResetEvent calling)
         {
             var returned = new ManualResetEvent(false);
-            ThreadPool.QueueUserWorkItem(_ => { calling.Set(); keeper.Abort(); returned.Set(); });
+            ThreadPool.QueueUserWorkItem(_ => { calling.Set(); action(); returned.Set(); });
             return returned;
         }
 
@@ -63,7 +63,7 @@ namespace pelretix.Tests
         {
             using (var keeper = new TrashKeeper(false, AccessKey))
             {
-                Assert.True(AbortOnAnotherThread(keeper, new ManualResetEvent(false)).WaitOne(5000));
+                Assert.True(OnAnotherThread(keeper.Abort, new ManualResetEvent(false)).WaitOne(5000));
             }
         }
 
@@ -79,7 +79,7 @@ namespace pelretix.Tests
                 keeper.StartedEvent += (s, e) =>
                 {
                     var calling = new ManualResetEvent(false);
-                    returned = AbortOnAnotherThread(keeper, calling);
+                    returned = OnAnotherThread(keeper.Abort, calling);
                     started.Set();
                     calling.WaitOne();
                     // Gives Abort the time to ask for the stop before the pass goes on.
@@ -94,6 +94,32 @@ namespace pelretix.Tests
             }
             Assert.True(aborted);
             Assert.False(returnedBeforeFinished);
+        }
+
+        [Fact]
+        public void DisposeDuringAPassWaitsForItWithoutBlockingItsHandlers()
+        {
+            bool readInTime = false;
+            ManualResetEvent disposed = null;
+            var started = new ManualResetEvent(false);
+            var keeper = new TrashKeeper(false, AccessKey);
+            keeper.StartedEvent += (s, e) =>
+            {
+                var calling = new ManualResetEvent(false);
+                disposed = OnAnotherThread(keeper.Dispose, calling);
+                started.Set();
+                calling.WaitOne();
+                Thread.Sleep(500);
+            };
+            // Processing is read on another thread, so a deadlock fails the test instead of
+            // hanging it.
+            keeper.FinishedEvent += (s, e) => readInTime = OnAnotherThread(() => { bool processing = keeper.Processing; }, new ManualResetEvent(false)).WaitOne(5000);
+
+            keeper.Start();
+
+            Assert.True(started.WaitOne(5000));
+            Assert.True(disposed.WaitOne(10000));
+            Assert.True(readInTime);
         }
     }
 }

@@ -10,6 +10,7 @@ namespace Shell32
 	[ComImport]
 	[Guid("744129E0-CBE5-11CE-8350-444553540000")]
 	[TypeIdentifier]
+	[InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
 	public interface FolderItems : IEnumerable
 	{
 		[DispId(-4)]

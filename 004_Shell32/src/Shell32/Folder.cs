@@ -8,7 +8,7 @@ namespace Shell32
     /// Only the members used here are declared. Dispatch IDs must match the shell's own Folder
     /// interface.
     /// </summary>
-    [ComImport, DefaultMember("Title"), Guid("BBCBDE60-C3FF-11CE-8350-444553540000")]
+    [ComImport, DefaultMember("Title"), Guid("BBCBDE60-C3FF-11CE-8350-444553540000"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface Folder
     {
         [DispId(0)]

@@ -7,7 +7,7 @@ namespace Shell32
     /// <summary>
     /// Declares only Name and Path. For recycled items, Path is the "$R" location inside the bin.
     /// </summary>
-    [ComImport, Guid("FAC32C80-CBE4-11CE-8350-444553540000"), DefaultMember("Name")] 
+    [ComImport, Guid("FAC32C80-CBE4-11CE-8350-444553540000"), DefaultMember("Name"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch)] 
     public interface FolderItem
     {
         [DispId(0)]

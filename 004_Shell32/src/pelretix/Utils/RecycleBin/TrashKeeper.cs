@@ -70,8 +70,8 @@ namespace pelretix.Utils.RecycleBin
         // タイマー実行閾値
         private const int _TimerInterval = 15000;
 
-        // TrashKeeper管理者サービス
-        TrashKeeperClient _trashKeeperService = null;
+        // TrashKeeper管理者サービス (without it, the same work runs in this process)
+        ITrashKeeper _trashKeeperService = new TrashKeeperLocalService();
 
         // TrashKeeperコンストラクタ
         public TrashKeeper(bool useAdminService, string accessKey)
@@ -82,30 +82,32 @@ namespace pelretix.Utils.RecycleBin
                 throw new ArgumentException("Invalid access key");
             }
 
-            // Without the admin service, _trashKeeperService stays null, and every later call to
-            // it in the cleanup pass will throw.
+            // Without the admin service, the file work runs in this process with the user's rights.
             if (useAdminService)
             {
                 // TrashKeeper管理者サービス接続
-                _trashKeeperService = new TrashKeeperClient();
-                _trashKeeperService.Open();
+                TrashKeeperClient client = new TrashKeeperClient();
+                client.Open();
+                _trashKeeperService = client;
             }
         }
 
         // IDisposable
         public void Dispose()
         {
-            // Abort blocks until the worker signals _abortEvent. The worker's own locks on this
-            // instance wait for that time.
+            // Abort blocks until the worker signals _abortEvent, so it is called outside the lock:
+            // the worker's handlers may take the lock meanwhile.
+            Abort();
+
             lock (this)
             {
-                Abort();
-
-                if (_trashKeeperService != null)
+                if (_trashKeeperService is TrashKeeperClient)
                 {
                     // 切断
-                    _trashKeeperService.Close();
+                    ((TrashKeeperClient)_trashKeeperService).Close();
                 }
+
+                _abortEvent.Close();
             }
         }
 
@@ -242,17 +244,15 @@ namespace pelretix.Utils.RecycleBin
                 }
 
                 _processing = true;
-                // The event is reset under the same lock that sets _processing. Abort therefore
-                // only waits on a pass that has really begun.
+                // The event is reset and the request cleared under the same lock that sets
+                // _processing. Abort therefore only waits on a pass that has really begun, and
+                // its request is kept.
                 _abortEvent.Reset();
+                _abortRequest = false;
             }
 
             try
             {
-                // This runs after _processing is set. An Abort that lands between the lock and
-                // this line is lost.
-                _abortRequest = false;
-
                 FindDriveBins();
 
                 FindTrashObjects();
@@ -294,6 +294,12 @@ namespace pelretix.Utils.RecycleBin
 
             foreach (var driveBin in _driveBins)
             {
+                // A drive where this user has never recycled anything has no bin folder.
+                if (!Directory.Exists(driveBin.BinPath))
+                {
+                    continue;
+                }
+
                 foreach (var path in Directory.EnumerateFiles(driveBin.BinPath, "!I*", SearchOption.TopDirectoryOnly))
                 {
                     string rPath = Path.Combine(Path.GetDirectoryName(path), Path.GetFileName(path).Replace("!I", "$I"));
