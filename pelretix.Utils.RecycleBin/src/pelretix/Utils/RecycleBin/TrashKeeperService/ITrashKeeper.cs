@@ -1,34 +1,7 @@
 using System.CodeDom.Compiler;
-using System.Collections;
 using System.IO;
-using System.Runtime.CompilerServices;
-using System.Runtime.InteropServices;
 using System.ServiceModel;
 
-namespace Shell32
-{
-	[ComImport]
-	[Guid("744129E0-CBE5-11CE-8350-444553540000")]
-	[TypeIdentifier]
-	[InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
-	public interface FolderItems : IEnumerable
-	{
-		[DispId(-4)]
-		[MethodImpl(MethodImplOptions.InternalCall)]
-		[return: MarshalAs(UnmanagedType.CustomMarshaler, MarshalType = "System.Runtime.InteropServices.CustomMarshalers.EnumeratorToEnumVariantMarshaler, CustomMarshalers, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b03f5f7f11d50a3a")]
-		new IEnumerator GetEnumerator();
-	}
-}
-namespace pelretix.Utils.RecycleBin
-{
-	public enum TrashKeeperOverwriteMode : uint
-	{
-		None = 0u,
-		FillRandom = 1u,
-		Fill0x00 = 2u,
-		Fill0xFF = 4u
-	}
-}
 namespace pelretix.Utils.RecycleBin.TrashKeeperService
 {
 	[GeneratedCode("System.ServiceModel", "4.0.0.0")]
