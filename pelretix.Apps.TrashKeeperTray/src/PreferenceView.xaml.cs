@@ -18,20 +18,19 @@ namespace pelretix.Apps.TrashKeeperTray
     }
     /// <summary>
     /// Rejects a keystroke when the text it would give, typed over the selection at the caret, is
-    /// not an integer from 0 to 999. Here isValid being true means "reject". E.g. "12" plus "3" at
-    /// the end is checked as 123.
+    /// not an integer from 0 to 999. E.g. "12" plus "3" at the end is checked as 123.
     /// </summary>
     private void RetentionPeriod_PreviewTextInput(object sender, TextCompositionEventArgs e)
     {
-      int y;
-      bool isValid = (!Int32.TryParse(_textboxRetentionPeriod.Text.Remove(_textboxRetentionPeriod.SelectionStart, _textboxRetentionPeriod.SelectionLength).Insert(_textboxRetentionPeriod.SelectionStart, e.Text), out y));
+      int days;
+      bool isInvalid = (!Int32.TryParse(_textboxRetentionPeriod.Text.Remove(_textboxRetentionPeriod.SelectionStart, _textboxRetentionPeriod.SelectionLength).Insert(_textboxRetentionPeriod.SelectionStart, e.Text), out days));
 
-      if ((y < 0) || (y > 999))
+      if ((days < 0) || (days > 999))
       {
-        isValid = true;
+        isInvalid = true;
       }
 
-      e.Handled = isValid;
+      e.Handled = isInvalid;
     }
   }
 }

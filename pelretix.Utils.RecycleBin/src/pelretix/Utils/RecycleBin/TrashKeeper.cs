@@ -474,11 +474,11 @@ namespace pelretix.Utils.RecycleBin
                     // The shell inserts Unicode direction marks into the date text, and they must
                     // be stripped before DateTime.Parse. The parse uses the current culture and
                     // throws on failure, which ends the pass.
-                    var dNow = DateTime.Parse(folder.GetDetailsOf(folderItem, 2).Replace("\u200E", "").Replace("\u200F", ""));
-                    var dLastModified = DateTime.Now;
+                    var dDeleted = DateTime.Parse(folder.GetDetailsOf(folderItem, 2).Replace("\u200E", "").Replace("\u200F", ""));
+                    var dNow = DateTime.Now;
                     // Whole calendar days, with time of day ignored. For example, deleted 1st
                     // 23:00 and now 3rd 01:00 gives 2 days. A retention of 0 takes every item.
-                    var span = new DateTime(dLastModified.Year, dLastModified.Month, dLastModified.Day) - new DateTime(dNow.Year, dNow.Month, dNow.Day);
+                    var span = new DateTime(dNow.Year, dNow.Month, dNow.Day) - new DateTime(dDeleted.Year, dDeleted.Month, dDeleted.Day);
                     if (span.Days >= _retentionPeriod)
                     {
                         var iPath = Path.Combine(Path.GetDirectoryName(rPath), Path.GetFileName(rPath).Replace("$R", "$I"));
@@ -679,16 +679,16 @@ namespace pelretix.Utils.RecycleBin
 
             // Ceiling division. For example, a 300000-byte file with 262144-byte blocks gives 2
             // writes. A size of 0 or less throws or loops wrongly.
-            long nn = (fi.Length + _owSize - 1) / _owSize;
+            long blockCount = (fi.Length + _owSize - 1) / _owSize;
 
             byte[] data = Enumerable.Repeat(val, _owSize).ToArray();
 
             // A zero-length file gets no write and no progress event.
-            if (nn > 0)
+            if (blockCount > 0)
             {
                 using (FileStream fs = new FileStream(path, FileMode.Open, FileAccess.Write, FileShare.None))
                 {
-                    for (int i = 0; i < nn; ++i)
+                    for (int i = 0; i < blockCount; ++i)
                     {
                         if (_abortRequest)
                         {
@@ -711,18 +711,18 @@ namespace pelretix.Utils.RecycleBin
         {
             FileInfo fi = new FileInfo(path);
 
-            long nn = (fi.Length + _owSize - 1) / _owSize;
+            long blockCount = (fi.Length + _owSize - 1) / _owSize;
 
             byte[] data = new byte[_owSize];
 
             // New bytes are drawn for every block.
             var dev = new RNGCryptoServiceProvider();
 
-            if (nn > 0)
+            if (blockCount > 0)
             {
                 using (FileStream fs = new FileStream(path, FileMode.Open, FileAccess.Write, FileShare.None))
                 {
-                    for (int i = 0; i < nn; ++i)
+                    for (int i = 0; i < blockCount; ++i)
                     {
                         if (_abortRequest)
                         {
@@ -905,13 +905,13 @@ namespace pelretix.Utils.RecycleBin
         }   // NotifyDeletedEvent
 
         // 無効物整理通知
-        private void NotifyValidateEvent(string[] validTPath, string[] validRPaths, string[] invalidIPaths, int validRPathFiles)
+        private void NotifyValidateEvent(string[] validTPaths, string[] validRPaths, string[] invalidIPaths, int validRPathFiles)
         {
             if (_validateEvent != null)
             {
                 var e = new TrashKeeperValidateEventArgs();
 
-                e.ValidTPaths = validTPath;
+                e.ValidTPaths = validTPaths;
                 e.ValidRPaths = validRPaths;
                 e.InvalidIPaths = invalidIPaths;
                 e.ValidRPathFiles = validRPathFiles;
