@@ -368,7 +368,7 @@ namespace pelretix.Apps.TrashKeeperTray
       Dispatcher.BeginInvoke(new System.Action(() =>
         {
           _menuItemStart.Text = _ds.Items["menu_Start"];
-        }), new object[] { });
+        }));
       _animationTimer.Enabled = false;
       // The icon reflects whether a schedule is set, matching SetSchedule.
       _tray.Icon = ((_schedule == null) ? _appIcon : _appScheIcon);
@@ -404,7 +404,7 @@ namespace pelretix.Apps.TrashKeeperTray
       Dispatcher.BeginInvoke(new System.Action(() =>
         {
           _menuItemStart.Text = _ds.Items["menu_Stop"];
-        }), new object[] { });
+        }));
       _animationTimer.Enabled = true;
       // Reset at the start of each run; Validate and Prepared add to it afterwards.
       _totalFiles = 0;
@@ -457,7 +457,7 @@ namespace pelretix.Apps.TrashKeeperTray
       lock(_animationTimer)
       {
         // E.g. with 16 frames the shown index cycles 0 to 15.
-        _tray.Icon = _animationIconList.ToArray()[_animationIndex++ % _animationIconList.Count()];
+        _tray.Icon = _animationIconList[_animationIndex++ % _animationIconList.Count];
       }
     }
 
